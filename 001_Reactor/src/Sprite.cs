@@ -261,7 +261,7 @@ namespace Reactor
                     // used.
                     float rad = (float)(GetWidth() / 2);
                     rad *= rad;
-                    Vector2 dis = Position - collider.Position;
+                    Vector3 dis = Position - collider.Position;
                     if (dis.LengthSquared() > rad)
                     {
                         return Vector2.Zero;

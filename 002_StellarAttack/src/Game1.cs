@@ -180,16 +180,16 @@ namespace StellarAttack
             pauseMenu.SetButton(ReactorGamePadButton.B, "FIRE");
             pauseMenu.SetButton(ReactorGamePadButton.X, "FIRE");
             pauseMenu.SetButton(ReactorGamePadButton.Y, "FIRE");
-            pauseMenu.SetButton(ReactorGamePadButton.rtrigger, "FIRE");
-            pauseMenu.SetButton(ReactorGamePadButton.ltrigger, "FIRE");
+            pauseMenu.SetButton(ReactorGamePadButton.RightTrigger, "FIRE");
+            pauseMenu.SetButton(ReactorGamePadButton.LeftTrigger, "FIRE");
 
-            pauseMenu.SetButton(ReactorGamePadButton.dright, "AIM");
-            pauseMenu.SetButton(ReactorGamePadButton.dleft, "AIM");
+            pauseMenu.SetButton(ReactorGamePadButton.Dpad, "AIM");
+            pauseMenu.SetButton(ReactorGamePadButton.Dpad, "AIM");
 
             pauseMenu.SetButton(ReactorGamePadButton.Start, "PAUSE");
 
-            pauseMenu.SetButton(ReactorGamePadButton.rbutton, "QUICKAIM");
-            pauseMenu.SetButton(ReactorGamePadButton.lbutton, "QUICKAIM");
+            pauseMenu.SetButton(ReactorGamePadButton.RightBumper, "QUICKAIM");
+            pauseMenu.SetButton(ReactorGamePadButton.LeftBumper, "QUICKAIM");
 
         }
         #endregion

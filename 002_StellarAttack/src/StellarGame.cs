@@ -17,7 +17,6 @@ using Reactor.Content;
 using Reactor.Framework.ClassicGame;
 using Reactor.Audio;
 using StellarAttack.Actors.Scenes;
-using Reactor.Framework.BaseParticles;
 namespace StellarAttack
 {
     public class StellarGame : ClassicMainGame

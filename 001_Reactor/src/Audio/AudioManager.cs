@@ -74,6 +74,16 @@ namespace Reactor.Audio
             PlaySoundEffect(asset, 1.0f, 0.0f, 0.0f);
         }
 
+        public static void PlaySoundEffect(string asset, float volume)
+        {
+            PlaySoundEffect(asset, volume, 0.0f, 0.0f);
+        }
+
+        public static void PlaySoundEffect(string asset, float volume, float pitch)
+        {
+            PlaySoundEffect(asset, volume, pitch, 0.0f);
+        }
+
         public static void PlaySoundEffect(string asset, float volume, float pitch, float pan)
         {
             // When effects are disabled, nothing is loaded or played.
@@ -103,6 +113,11 @@ namespace Reactor.Audio
             // Restart stopped sounds
             if (loopingEffects[asset].State == SoundState.Stopped) loopingEffects[asset].Play();
             loopingEffects[asset].Volume = volume;
+        }
+
+        public static void PlayLoopingSound(string asset, float volume)
+        {
+            PlayLoopingSound(asset, volume, 0.0f, 0.0f);
         }
 
         public static void PlayLoopingSound(string asset, float volume, float pitch, float pan)

@@ -149,7 +149,7 @@ namespace Reactor.Framework
 		/// <summary>
 		/// All games can use this to close the game.
 		/// </summary>
-		protected override void OnExiting(Object sender, EventArgs args)
+		protected override void OnExiting(Object sender, ExitingEventArgs args)
         {
             Reactor.Managers.ARMMetrics.Close();
             Reactor.Audio.AudioManager.OnClose();

@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Reactor.Content;
-using Reactor.Debug;
 using Reactor.Managers;
 using Reactor.Rendering;
 namespace Reactor.Objects

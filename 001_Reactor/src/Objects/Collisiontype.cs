@@ -15,7 +15,8 @@ namespace Reactor.Objects
         /// </summary>
         Polygon,
         Spherical,
-        Box
+        Box,
+        Rectangular
 
     }
 

@@ -16,7 +16,6 @@ using Reactor.Framework;
 using Reactor.Maths;
 using System.IO.IsolatedStorage;
 using System.Xml.Serialization;
-using Reactor.Managers.Devices;
 
 namespace Reactor.Objects
 {

@@ -19,7 +19,7 @@ namespace Reactor.Rendering
     {
         #region Variables
         // Device Manager
-        public static TargetPlatform g_TargetPlatform = TargetPlatform.Unknown;
+        public static TargetPlatform g_TargetPlatform = TargetPlatform.Invalid;
         public static GraphicsDevice g_GraphicsDevice;
         public static GraphicsDeviceManager g_GraphicsManager;
         public static Render g_Render;
@@ -72,7 +72,7 @@ namespace Reactor.Rendering
 
            
             // throw error if platform is not set correctly
-            if (g_TargetPlatform == TargetPlatform.Unknown)
+            if (g_TargetPlatform == TargetPlatform.Invalid)
             {
                 // Platform decides the target size and whether scaling happens, so an unset
                 // platform cannot be handled.
@@ -213,7 +213,7 @@ namespace Reactor.Rendering
             // what ends up on top.
             SpriteSortMode sortMode = SpriteSortMode.Immediate;
 
-            if (renderMode == RenderMode.Default) 
+            if (renderMode == RenderMode.Alpha) 
             {
                 batch.Begin(sortMode, BlendState.AlphaBlend);
             }
@@ -315,6 +315,11 @@ namespace Reactor.Rendering
 
             //If you use LayerDepth, you have to use SpriteSortMode.FrontToBack.
             batch.Draw(image, drawRectangle, srcRect, color, rotation, origin, SpriteEffects.None, (float)layerDepth / max2DDepth);
+        }
+
+        public void DrawString(string text, SpriteFont font, Vector2 position, Color color)
+        {
+            DrawString(text, font, position, color, 0f, Vector2.Zero, 1f);
         }
 
         public void DrawString(string text, SpriteFont font, Vector2 position, Color color, float rotation, Vector2 origin, float scale)

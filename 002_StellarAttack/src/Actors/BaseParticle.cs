@@ -37,7 +37,7 @@ namespace StellarAttack.Actors
         {
             // Collision is rebuilt as a rectangle at the new position each spawn, since pooled
             // particles are reused.
-            this.sprite.collisionType = Collisiontype.Rectangle;
+            this.sprite.collisionType = Collisiontype.Box;
             this.sprite.Position = Position;
             this.sprite.AdjustCollisionHull();
             this.sprite.ResetAnim();

@@ -1,4 +1,3 @@
-using Reactor.Misc;
 using Reactor;
 
 namespace StellarAttack.Managers

@@ -8,12 +8,9 @@ using Microsoft.Xna.Framework.GamerServices;
 
 using Reactor;
 using Reactor.Objects;
-using Reactor.Assets;
 using Reactor.Rendering;
-using Reactor.Collision;
 using Reactor.Managers;
 using Reactor.Content;
-using Reactor.DataTypes;
 
 #endregion
 

@@ -48,7 +48,9 @@ namespace Reactor.Framework.ClassicGame
         Game,
         Pause,
         BuyMenu,
-        AdjustTitleSafe
+        AdjustTitleSafe,
+        Gameplay,
+        Suspend
     }
 
     /// <summary>
@@ -60,6 +62,7 @@ namespace Reactor.Framework.ClassicGame
         Best,
         Medium,
         Poor,
-        None
+        None,
+        Auto
     }
 }

@@ -442,7 +442,7 @@ namespace Reactor.Framework.ClassicGame
 
                         // Labels are measured with ScoreFont but drawn with ScoreFontSmall, so the
                         // alignment offsets come from the larger font.
-                        Render.g_Render.DrawStringBorder(item.function, ClassicMainGame.ScoreFontSmall, item.Position, controllerImage.drawColor, 0f, origin, 1f, 1f, new Color(0, 0, 0, controllerImage.drawColor.A));
+                        Render.g_Render.DrawStringBorder(item.function, ClassicMainGame.ScoreFontSmall, item.Position, controllerImage.drawColor, 0f, origin, 1f, 1f, new Color(0, 0, 0, (int)controllerImage.drawColor.A));
                     }
 
                     // position.X is overwritten to 60 inside the loop, so the options are
@@ -460,7 +460,7 @@ namespace Reactor.Framework.ClassicGame
                         if (i == SelectedIndex)
                             color = new Color(1.0f, 1.0f, 1.0f, 1.0f);
 
-                        Render.g_Render.DrawStringBorder(menuItems[i].name, ClassicMainGame.ScoreFont, position, color, 0f, origin, 1f, 1f, new Color(0, 0, 0, color.A));
+                        Render.g_Render.DrawStringBorder(menuItems[i].name, ClassicMainGame.ScoreFont, position, color, 0f, origin, 1f, 1f, new Color(0, 0, 0, (int)color.A));
 
                         // Rows are spaced at 1.6 times the text height.
                         position.Y += size.Y * 1.6f;

@@ -210,21 +210,21 @@ namespace Reactor.Framework.ClassicGame {
                     Vector2 strPos = strSize * .5f;
 
                     Render.g_Render.DrawStringBorder(t1, ClassicMainGame.ScoreFont, origin, tempColor,
-                                                        0, strPos, 1.0f, 1.0f, new Color(0, 0, 0, tempColor.A));
+                                                        0, strPos, 1.0f, 1.0f, new Color(0, 0, 0, (int)tempColor.A));
                     origin.Y += strPos.Y * 2;
 
                     strSize = ClassicMainGame.ScoreFont.MeasureString(t2);
                     strPos = strSize * .5f;
 
                     Render.g_Render.DrawStringBorder(t2, ClassicMainGame.ScoreFont, origin, tempColor,
-                        0, strPos, 1.0f, 1.0f, new Color(0, 0, 0, tempColor.A));
+                        0, strPos, 1.0f, 1.0f, new Color(0, 0, 0, (int)tempColor.A));
 
                     string bottomString = "(A) Sign-in   (B) Back";
 
                     origin.Y += strPos.Y * 2;
                     strSize = ClassicMainGame.ScoreFont.MeasureString(bottomString);
                     strPos = strSize * .5f;
-                    Render.g_Render.DrawStringBorder(bottomString, ClassicMainGame.ScoreFont, origin, tempColor, 0, strPos, 1.0f, 1.0f, new Color(0, 0, 0, tempColor.A));
+                    Render.g_Render.DrawStringBorder(bottomString, ClassicMainGame.ScoreFont, origin, tempColor, 0, strPos, 1.0f, 1.0f, new Color(0, 0, 0, (int)tempColor.A));
                 }
                 else
                 {

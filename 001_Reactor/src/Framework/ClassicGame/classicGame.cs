@@ -6,15 +6,11 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
-using Reactor.Entities;
 using Reactor.Managers;
 using Reactor.Audio;
 using Reactor.Objects;
-using Reactor.Network;
 using Reactor.Rendering;
 using Reactor.Framework;
-using Reactor.Framework.Entities;
-using Reactor.Data;
 #endregion
 
 namespace Reactor.Framework.ClassicGame

@@ -1,6 +1,5 @@
 using System;
 using Reactor.Managers;
-using Reactor.Managers.GlowEmitters;
 using Reactor.Objects;
 using Reactor.Rendering;
 using Microsoft.Xna.Framework;

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 
 using Reactor.Objects;
 using Reactor.Rendering;
-using Reactor.Particles;
 
 namespace StellarAttack.Actors.Enemies
 {
