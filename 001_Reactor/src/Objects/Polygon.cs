@@ -119,7 +119,6 @@ namespace Reactor.Objects
             // Get the edge count
             int edgeCountA = Edges.Count;
             int edgeCountB = collider.Edges.Count;
-            float minDistance = float.PositiveInfinity;
 
             // Store the edge we're testing in this variable
             Vector2 edge;
@@ -183,9 +182,9 @@ namespace Reactor.Objects
                 // the interval distance and the current distance.
                 // This will be used to calculate the minimum translation vector
                 intervalDistance = Math.Abs(intervalDistance);
-                if (intervalDistance < minDistance)
+                if (intervalDistance < minIntervalDisance)
                 {
-                    minDistance = intervalDistance;
+                    minIntervalDisance = intervalDistance;
                     translationAxis = axis;
 
                     // Flips the axis so it points from the collider toward this polygon, making

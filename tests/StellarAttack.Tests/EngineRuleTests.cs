@@ -1,0 +1,157 @@
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+using Reactor.AI.Pathing;
+using Reactor.Objects;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace StellarAttack.Tests
+{
+    public class PathingTests
+    {
+        List<Point> bases = new List<Point> { new Point(4, 0) };
+        List<Point> spawns = new List<Point> { new Point(0, 0) };
+
+        // A 5x5 grid of 10-unit cells with a static object in each wall cell.
+        NavGrid MakeGrid(params Point[] walls)
+        {
+            NavGrid grid = new NavGrid(5, 5, 10, 10, ref bases, ref spawns);
+            foreach (Point wall in walls)
+                Assert.True(grid.PlaceStaticObject(new BaseObject(), wall.X, wall.Y));
+            Assert.True(grid.refreshPathing());
+            return grid;
+        }
+
+        List<Point> Walk(NavGrid grid, Point start)
+        {
+            PathManager manager = new PathManager(grid, ref bases, ref spawns);
+            List<Point> steps = new List<Point> { start };
+            Point current = start;
+            for (int i = 0; i < 25 && !manager.reachedGoal(current); i++)
+            {
+                current = manager.getNextMovement(current);
+                steps.Add(current);
+            }
+            return steps;
+        }
+
+        [Fact]
+        public void PathGoesRoundAWallToTheGoal()
+        {
+            // The column x=2 is walled from y=0 to y=3, so the only way across is through (2,4).
+            NavGrid grid = MakeGrid(new Point(2, 0), new Point(2, 1), new Point(2, 2), new Point(2, 3));
+            List<Point> steps = Walk(grid, new Point(0, 0));
+
+            Assert.Equal(new Point(4, 0), steps[steps.Count - 1]);
+            Assert.Contains(new Point(2, 4), steps);
+            foreach (Point step in steps)
+                Assert.False(grid.IsGridSpaceOccupied(step.X, step.Y));
+            for (int i = 1; i < steps.Count; i++)
+            {
+                // Each call moves one cell, straight or diagonal, toward the goal.
+                Assert.InRange(System.Math.Abs(steps[i].X - steps[i - 1].X), 0, 1);
+                Assert.InRange(System.Math.Abs(steps[i].Y - steps[i - 1].Y), 0, 1);
+                Assert.NotEqual(steps[i - 1], steps[i]);
+            }
+        }
+
+        [Fact]
+        public void OpenGridStepsStraightTowardTheGoal()
+        {
+            NavGrid grid = MakeGrid();
+            List<Point> steps = Walk(grid, new Point(0, 0));
+            Assert.Equal(new List<Point> { new Point(0, 0), new Point(1, 0), new Point(2, 0), new Point(3, 0), new Point(4, 0) }, steps);
+        }
+
+        [Fact]
+        public void NoDiagonalStepPastABlockedCorner()
+        {
+            PathManager manager = new PathManager(MakeGrid(new Point(3, 0)), ref bases, ref spawns);
+            // From (3,1) the goal (4,0) is one diagonal step away, but (3,0) is blocked.
+            Assert.False(manager.validateMovement(new Point(3, 1), new Point(4, 0)));
+            Point next = manager.getNextMovement(new Point(3, 1));
+            Assert.Equal(new Point(4, 1), next);
+            Assert.Equal(new Point(4, 0), manager.getNextMovement(next));
+        }
+    }
+
+    public class CollisionTests
+    {
+        static Polygon Square(float half, Vector2 offset)
+        {
+            Polygon p = new Polygon();
+            p.AddPoint(new Vector2(-half, -half));
+            p.AddPoint(new Vector2(half, -half));
+            p.AddPoint(new Vector2(half, half));
+            p.AddPoint(new Vector2(-half, half));
+            p.Create();
+            p.Offset = offset;
+            return p;
+        }
+
+        [Fact]
+        public void PolygonsOverlapOnlyWhenNoAxisSeparatesThem()
+        {
+            Polygon a = Square(10, Vector2.Zero);
+            Assert.True(a.PolygonCollisionLowMemory(Square(10, new Vector2(15, 15)), Vector2.Zero, Vector2.Zero));
+            Assert.False(a.PolygonCollisionLowMemory(Square(10, new Vector2(25, 0)), Vector2.Zero, Vector2.Zero));
+
+            // A diamond beside the square's corner: the boxes overlap, but the diamond's own edge
+            // normal separates them.
+            Polygon diamond = new Polygon();
+            diamond.AddPoint(new Vector2(0, -10));
+            diamond.AddPoint(new Vector2(10, 0));
+            diamond.AddPoint(new Vector2(0, 10));
+            diamond.AddPoint(new Vector2(-10, 0));
+            diamond.Create();
+            diamond.Offset = new Vector2(19, 19);
+            Assert.False(a.PolygonCollisionLowMemory(diamond, Vector2.Zero, Vector2.Zero));
+
+            // The push that separates them points from the collider toward this polygon.
+            CollisionResult2D hit = a.PolygonCollision(Square(10, new Vector2(15, 0)), Vector2.Zero, Vector2.Zero);
+            Assert.True(hit.Intersects);
+            Assert.Equal(new Vector2(-5, 0), hit.Intersection);
+        }
+
+        static Sprite MakeSprite(Collisiontype type, int width, int height, Vector3 position)
+        {
+            Sprite s = new Sprite();
+            s.texWidth = width;
+            s.texHeight = height;
+            s.collisionType = type;
+            s.Position = position;
+            s.BuildCollision();
+            s.Update(0);
+            return s;
+        }
+
+        [Fact]
+        public void BroadBranchComparesBoxes()
+        {
+            Sprite a = MakeSprite(Collisiontype.Polygon, 20, 20, new Vector3(0, 0, 0));
+            Assert.Equal(a.GetPosition(), a.CheckCollision(MakeSprite(Collisiontype.Polygon, 20, 20, new Vector3(19, 0, 0))));
+            Assert.Equal(Vector2.Zero, a.CheckCollision(MakeSprite(Collisiontype.Polygon, 20, 20, new Vector3(21, 0, 0))));
+        }
+
+        [Fact]
+        public void SphericalBranchUsesThisSpritesRadius()
+        {
+            Sprite round = MakeSprite(Collisiontype.Spherical, 40, 40, new Vector3(100, 100, 0));
+            Assert.Equal(new Vector2(100, 100), round.CheckCollision(MakeSprite(Collisiontype.Box, 4, 4, new Vector3(112, 112, 0))));
+            Assert.Equal(Vector2.Zero, round.CheckCollision(MakeSprite(Collisiontype.Box, 4, 4, new Vector3(115, 115, 0))));
+        }
+
+        [Fact]
+        public void RectangularBranchNeedsBoxesAndHullsToMeet()
+        {
+            Sprite rect = MakeSprite(Collisiontype.Rectangular, 20, 20, new Vector3(50, 50, 0));
+            Assert.Equal(new Vector2(50, 50), rect.CheckCollision(MakeSprite(Collisiontype.Box, 20, 20, new Vector3(65, 60, 0))));
+            Assert.Equal(Vector2.Zero, rect.CheckCollision(MakeSprite(Collisiontype.Box, 20, 20, new Vector3(75, 50, 0))));
+
+            // Boxes overlap but the hexagon's hull does not reach the other box's corner.
+            Sprite hex = MakeSprite(Collisiontype.Spherical, 20, 20, new Vector3(69, 69, 0));
+            Assert.Equal(Vector2.Zero, rect.CheckCollision(hex));
+        }
+    }
+}
