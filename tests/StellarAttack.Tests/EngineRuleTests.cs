@@ -155,3 +155,109 @@ namespace StellarAttack.Tests
         }
     }
 }
+
+namespace StellarAttack.Tests
+{
+    using System.IO;
+    using Microsoft.Xna.Framework.Audio;
+    using Reactor.Audio;
+    using Reactor.Managers;
+
+    public class EngineObjectTests
+    {
+        [Fact]
+        public void SplineRunsFromTheFirstPointThroughEachSegmentToTheLast()
+        {
+            SplinePath path = new SplinePath();
+            foreach (float x in new[] { 0f, 10f, 20f, 30f })
+                path.AddPoint(new Vector2(x, 5));
+            Assert.Equal(new Vector2(0, 5), path.GetPosition(0));
+            // 4 points: 0.375 is half way through the segment from point 1 to point 2.
+            Assert.Equal(new Vector2(15, 5), path.GetPosition(0.375f));
+            Assert.Equal(new Vector2(30, 5), path.GetPosition(1));
+        }
+
+        [Fact]
+        public void AnimatedSpriteReadsItsLayoutAndLoopsOrHoldsTheLastFrame()
+        {
+            Directory.CreateDirectory(Path.Combine(System.AppContext.BaseDirectory, "Content"));
+            File.WriteAllText(Path.Combine(System.AppContext.BaseDirectory, "Content", "TestSheet.txt"),
+                "TotalFrames=5\nFramesPerRow=3\nTotalRows=2\nFrameWidth=32\nFrameHeight=16\n");
+
+            foreach (bool looping in new[] { true, false })
+            {
+                AnimatedSprite sprite = new AnimatedSprite("TestSheet", 10);
+                sprite.LoadAssetData("Content/TestSheet.txt");
+                sprite.UpdateSpeed(10);
+                sprite.isLooping = looping;
+                Assert.Equal(32, sprite.GetWidth());
+                Assert.Equal(16, sprite.GetHeight());
+
+                List<Point> frames = new List<Point>();
+                for (int i = 0; i < 6; i++)
+                {
+                    sprite.Update(0.11f);
+                    frames.Add(new Point(sprite.sourceRectangle.X, sprite.sourceRectangle.Y));
+                }
+                Point last = looping ? new Point(0, 0) : new Point(32, 16);
+                Assert.Equal(new List<Point> { new Point(32, 0), new Point(64, 0), new Point(0, 16), new Point(32, 16), last, looping ? new Point(32, 0) : last }, frames);
+            }
+        }
+
+        [Fact]
+        public void ChildrenMoveWithTheirParent()
+        {
+            BaseObject parent = new BaseObject();
+            BaseObject child = new BaseObject();
+            parent.AddChild(child);
+            parent.SetPosition(new Vector2(10, 20));
+            Assert.Equal(new Vector3(10, 20, 0), child.Position);
+            parent.Velocity = new Vector3(5, 0, 0);
+            child.Velocity = new Vector3(0, 1, 0);
+            parent.Update(2);
+            Assert.Equal(new Vector3(20, 20, 0), parent.Position);
+            Assert.Equal(new Vector3(20, 22, 0), child.Position);
+        }
+
+        [Fact]
+        public void FreeListHandsBackInsertedObjectsBeforeMakingNew()
+        {
+            FreeList<BaseObject> pool = new FreeList<BaseObject>();
+            BaseObject first = new BaseObject(), second = new BaseObject();
+            pool.Insert(first);
+            pool.Insert(second);
+            Assert.Same(second, pool.Get());
+            Assert.Same(first, pool.Get());
+            BaseObject made = pool.Get();
+            Assert.NotNull(made);
+            Assert.NotSame(first, made);
+            Assert.NotSame(second, made);
+        }
+    }
+
+    [Collection("Game")]
+    public class AudioTests
+    {
+        public AudioTests(GameFixture fixture) { fixture.Reset(); }
+
+        [Fact]
+        public void LoopingSoundKeepsOneInstanceAndResumesWhenPaused()
+        {
+            SettingsManager.EngineSettings.bDisableSFX = false;
+            var looping = (System.Collections.Generic.Dictionary<string, SoundEffectInstance>)GameFixture.Get(typeof(AudioManager), "loopingEffects");
+            AudioManager.PlayLoopingSound("Sound/Repair", 0.2f);
+            SoundEffectInstance instance = looping["Sound/Repair"];
+            Assert.Equal(SoundState.Playing, instance.State);
+            Assert.True(instance.IsLooped);
+
+            AudioManager.PauseLoopingSound("Sound/Repair");
+            Assert.Equal(SoundState.Paused, instance.State);
+            AudioManager.PlayLoopingSound("Sound/Repair", 0.5f);
+            Assert.Same(instance, looping["Sound/Repair"]);
+            Assert.Equal(SoundState.Playing, instance.State);
+            Assert.Equal(0.5f, instance.Volume);
+            AudioManager.StopLoopingSound("Sound/Repair");
+            SettingsManager.EngineSettings.bDisableSFX = true;
+        }
+    }
+}

@@ -112,7 +112,7 @@ namespace StellarAttack.Actors
         public virtual void Damage(int HP, Vector2 pos)
         {
             // Ignores hits on a floater that is already dead and hidden.
-            if (this.HitPoints < 0 && !bIsVisible) { return; }
+            if (this.HitPoints <= 0 && !bIsVisible) { return; }
 
             // Hit points only drop while at least 1, so repeat hits on a zero-HP floater do not
             // push it further negative.
