@@ -111,13 +111,28 @@ namespace StellarAttack.Tests
         public void TrialSkipsLevelsAndUnlocksArriveOnTheirWavesUntilReset()
         {
             var unlocks = new Dictionary<int, Unlockables>();
+            var enemyTypes = new Dictionary<Unlockables, System.Type>
+            {
+                { Unlockables.Swimmers, typeof(EnemySwimmer) }, { Unlockables.BuzzBoars, typeof(CircleShip) }, { Unlockables.Snakes, typeof(SnakeShip) },
+            };
+            System.Action nextWave = () =>
+            {
+                EndWave();
+                if (Unlocked != Unlockables.None)
+                    unlocks[Level] = Unlocked;
+                if (enemyTypes.ContainsKey(Unlocked))
+                {
+                    // The wave that unlocks an enemy spawns only that enemy (power-ups aside).
+                    for (int n = 0; n < 30; n++)
+                        f.Stellar.SpawnEnemy(new Vector2(800, 0));
+                    Assert.All(f.Stellar.activeFloaters.Where(x => x.floaterType != FloaterType.Powerup), x => Assert.IsType(enemyTypes[Unlocked], x));
+                }
+            };
             List<int> levels = new List<int>();
             for (int i = 0; i < 11; i++)
             {
-                EndWave();
+                nextWave();
                 levels.Add(Level);
-                if (Unlocked != Unlockables.None)
-                    unlocks[Level] = Unlocked;
             }
             Assert.Equal(new List<int> { 1, 3, 5, 6, 9, 10, 11, 12, 13, 14, 16 }, levels);
             Assert.Equal(Unlockables.Chain, Unlocked);
@@ -126,19 +141,7 @@ namespace StellarAttack.Tests
             // Bought: one level a wave.
             Guide.IsTrialMode = false;
             for (int i = 0; i < 17; i++)
-            {
-                EndWave();
-                if (Unlocked != Unlockables.None)
-                    unlocks[Level] = Unlocked;
-                if (Unlocked == Unlockables.BuzzBoars || Unlocked == Unlockables.Snakes)
-                {
-                    // The wave that unlocks an enemy spawns only that enemy (power-ups aside).
-                    for (int n = 0; n < 30; n++)
-                        f.Stellar.SpawnEnemy(new Vector2(800, 0));
-                    System.Type type = Unlocked == Unlockables.Snakes ? typeof(SnakeShip) : typeof(CircleShip);
-                    Assert.All(f.Stellar.activeFloaters.Where(x => x.floaterType != FloaterType.Powerup), x => Assert.IsType(type, x));
-                }
-            }
+                nextWave();
             Assert.Equal(37, Level);
             Assert.Equal(new Dictionary<int, Unlockables>
             {
