@@ -15,7 +15,7 @@ namespace StellarAttack.Tests
     /// One Game1 for the whole test run (MonoGame allows one per process), started the way Program
     /// starts it, with three SDL virtual gamepads handed to MonoGame as PlayerIndex One to Three.
     /// </summary>
-    public class GameFixture : IDisposable
+    public class GameFixture
     {
         public Game1 Game;
         public IntPtr[] Pads = new IntPtr[3];
@@ -49,10 +49,6 @@ namespace StellarAttack.Tests
                 typeof(GamePad).GetMethod("AddDevice", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { index });
             }
             ReleaseAll();
-        }
-
-        public void Dispose()
-        {
         }
 
         // SDL game controller buttons as mapped above.
