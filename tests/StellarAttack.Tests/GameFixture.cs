@@ -52,7 +52,7 @@ namespace StellarAttack.Tests
         }
 
         // SDL game controller buttons as mapped above.
-        public const int A = 0, B = 1, X = 2, Start = 6, DpadUp = 11, DpadDown = 12, DpadLeft = 13, DpadRight = 14;
+        public const int A = 0, B = 1, Start = 6, DpadUp = 11, DpadDown = 12, DpadLeft = 13, DpadRight = 14;
         public const int LeftY = 1;
 
         public void Press(int pad, int button, bool down = true)
