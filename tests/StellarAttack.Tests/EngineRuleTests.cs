@@ -13,12 +13,12 @@ namespace StellarAttack.Tests
         List<Point> bases = new List<Point> { new Point(4, 0) };
         List<Point> spawns = new List<Point> { new Point(0, 0) };
 
-        // A 5x5 grid of 10-unit cells with a static object in each wall cell.
-        NavGrid MakeGrid(params Point[] walls)
+        // A 5x5 grid of 10-unit cells with a static object in each wall cell, or each wall cell blocked.
+        NavGrid MakeGrid(bool blockCells, params Point[] walls)
         {
             NavGrid grid = new NavGrid(5, 5, 10, 10, ref bases, ref spawns);
             foreach (Point wall in walls)
-                Assert.True(grid.PlaceStaticObject(new BaseObject(), wall.X, wall.Y));
+                Assert.True(blockCells ? grid.SetGridAsBlocked(wall.X, wall.Y) : grid.PlaceStaticObject(new BaseObject(), wall.X, wall.Y));
             Assert.True(grid.refreshPathing());
             return grid;
         }
@@ -36,11 +36,13 @@ namespace StellarAttack.Tests
             return steps;
         }
 
-        [Fact]
-        public void PathGoesRoundAWallToTheGoal()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void PathGoesRoundAWallToTheGoal(bool blockCells)
         {
             // The column x=2 is walled from y=0 to y=3, so the only way across is through (2,4).
-            NavGrid grid = MakeGrid(new Point(2, 0), new Point(2, 1), new Point(2, 2), new Point(2, 3));
+            NavGrid grid = MakeGrid(blockCells, new Point(2, 0), new Point(2, 1), new Point(2, 2), new Point(2, 3));
             List<Point> steps = Walk(grid, new Point(0, 0));
 
             Assert.Equal(new Point(4, 0), steps[steps.Count - 1]);
@@ -59,7 +61,7 @@ namespace StellarAttack.Tests
         [Fact]
         public void OpenGridStepsStraightTowardTheGoal()
         {
-            NavGrid grid = MakeGrid();
+            NavGrid grid = MakeGrid(false);
             List<Point> steps = Walk(grid, new Point(0, 0));
             Assert.Equal(new List<Point> { new Point(0, 0), new Point(1, 0), new Point(2, 0), new Point(3, 0), new Point(4, 0) }, steps);
         }
@@ -67,7 +69,7 @@ namespace StellarAttack.Tests
         [Fact]
         public void NoDiagonalStepPastABlockedCorner()
         {
-            PathManager manager = new PathManager(MakeGrid(new Point(3, 0)), ref bases, ref spawns);
+            PathManager manager = new PathManager(MakeGrid(false, new Point(3, 0)), ref bases, ref spawns);
             // From (3,1) the goal (4,0) is one diagonal step away, but (3,0) is blocked.
             Assert.False(manager.validateMovement(new Point(3, 1), new Point(4, 0)));
             Point next = manager.getNextMovement(new Point(3, 1));

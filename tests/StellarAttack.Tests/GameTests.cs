@@ -197,6 +197,18 @@ namespace StellarAttack.Tests
             Assert.Equal(GameState.Game, classicGame.CurrentState);
             Assert.True((bool)GameFixture.Get(f.Stellar, "bMusicPlaying"));
 
+            // Start again closes the menu, though not within 0.3 s of opening it; so does B.
+            Pause(0);
+            Hold(0, GameFixture.Start, 0.2f);
+            Assert.Equal(GameState.Pause, classicGame.CurrentState);
+            f.Frames(10);
+            Hold(0, GameFixture.Start, 1 / 60f);
+            Assert.Equal(GameState.Game, classicGame.CurrentState);
+            Pause(0);
+            f.Frames(20);
+            Hold(0, GameFixture.B, 1 / 60f);
+            Assert.Equal(GameState.Game, classicGame.CurrentState);
+
             // Reset Board frees the seats and zeroes the scores.
             f.Seat(0).AddPoints(5);
             Pause(0);

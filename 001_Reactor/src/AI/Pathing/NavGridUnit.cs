@@ -31,7 +31,7 @@ namespace Reactor.AI.Pathing
 
         public bool IsOccupied()
         {
-            if (this.objectReference != null || this.bInUse)
+            if (this.objectReference != null || this.bInUse || this.bIsBlocked)
                 return true;
 
             return false;

@@ -165,6 +165,7 @@ namespace Reactor.Framework.ClassicGame
             if (CurrentState == GameState.Pause)
             {
                 pauseMenu.IsVisible = true;
+                CheckForPause(dt);
 
                 // In attract mode the demo keeps playing behind the menu; a real game freezes.
                 if (bAttractMode)
