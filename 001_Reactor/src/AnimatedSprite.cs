@@ -45,7 +45,7 @@ namespace Reactor
 			{
 				// Lines are matched by substring, so key order does not matter; a matching line
 				// with no '=' or a non-numeric value throws.
-				StreamReader rdr = new StreamReader(TitleContainer.OpenStream(asset));
+				using StreamReader rdr = new StreamReader(TitleContainer.OpenStream(asset));
 				while (!rdr.EndOfStream)
 				{
 					string values = rdr.ReadLine();
@@ -124,9 +124,9 @@ namespace Reactor
 					FrameWidth = texture.Width;
 					FrameHeight = texture.Height;
 				}
-				sourceRectangle = new Rectangle(0, 0, GetWidth(), GetHeight());
+				sourceRectangle = new Rectangle(0, 0, FrameWidth, FrameHeight);
 				destRectangle = new Rectangle(0, 0, GetWidth(), GetHeight());
-                Origin = new Vector2((GetWidth() / 2), (GetHeight() / 2));
+                Origin = new Vector2((FrameWidth / 2), (FrameHeight / 2));
 			}
 
 			public void LoadFromWindows(string fileLocation, GraphicsDevice device)
@@ -163,8 +163,9 @@ namespace Reactor
                 // Advances at most one frame per call, however long dt is.
                 if (timeSinceFrameChange > timeBetweenFrames && IsPlaying == true)
                 {
-                    bool hasLooped = false;
                     SetCurrentFrame(CurrentFrame + 1);
+                    // SetCurrentFrame wraps a finished loop back to the first frame.
+                    bool hasLooped = (CurrentFrame == 0 && CurrentRow == 0);
                     if (CurrentFrame >= FramesPerRow)
                     {
                         CurrentRow++;
@@ -189,8 +190,8 @@ namespace Reactor
                     }
                 }
 
-                sourceRectangle.X = GetWidth() * CurrentFrame;
-                sourceRectangle.Y = GetHeight() * CurrentRow;
+                sourceRectangle.X = FrameWidth * CurrentFrame;
+                sourceRectangle.Y = FrameHeight * CurrentRow;
                 base.Update(dt);
             }
 
@@ -232,8 +233,8 @@ namespace Reactor
                     }
                 }
 
-                sourceRectangle.X = GetWidth() * CurrentFrame;
-                sourceRectangle.Y = GetHeight() * CurrentRow;
+                sourceRectangle.X = FrameWidth * CurrentFrame;
+                sourceRectangle.Y = FrameHeight * CurrentRow;
             }
 
 		}

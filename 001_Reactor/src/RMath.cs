@@ -169,6 +169,12 @@ namespace Reactor
                 data.Offsets[i * 2 + 1] = delta;
                 data.Offsets[i * 2 + 2] = -delta;
             }
+
+            // Normalize the list of weights, so that they will always sum to one.
+            for (int i = 0; i < data.Weights.Length; i++)
+            {
+                data.Weights[i] /= totalWeights;
+            }
             return data;
         }
 

@@ -39,8 +39,8 @@ namespace Reactor
                         }
                         else
                         {
-                            var fs = Reactor.Content.ReactorIO.ReadFile("engine.ini");
-                            var reader = XmlReader.Create(fs);
+                            using var fs = Reactor.Content.ReactorIO.ReadFile("engine.ini");
+                            using var reader = XmlReader.Create(fs);
                             XmlSerializer x = new XmlSerializer(typeof(EngineOptionData));
 
                             // A file that holds a different root type makes the cast yield null,

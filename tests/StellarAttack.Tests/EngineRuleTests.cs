@@ -76,6 +76,52 @@ namespace StellarAttack.Tests
             Assert.Equal(new Point(4, 1), next);
             Assert.Equal(new Point(4, 0), manager.getNextMovement(next));
         }
+
+        [Fact]
+        public void AWalledOffGoalLeavesTheMoverWhereItIs()
+        {
+            // (4,0) is closed in by (3,0), (3,1) and (4,1), so no path reaches it.
+            NavGrid grid = new NavGrid(5, 5, 10, 10, ref bases, ref spawns);
+            foreach (Point wall in new[] { new Point(3, 0), new Point(3, 1), new Point(4, 1) })
+                Assert.True(grid.PlaceStaticObject(new BaseObject(), wall.X, wall.Y));
+            Assert.False(grid.refreshPathing());
+            Assert.Equal(new Point(0, 0), new PathManager(grid, ref bases, ref spawns).getNextMovement(new Point(0, 0)));
+        }
+
+        [Fact]
+        public void ANodeSetTwiceIsPooledOnce()
+        {
+            NavGrid grid = MakeGrid(false);
+            Path path = new Path(ref grid);
+            PathNode node = new PathNode(new Point(1, 1), null, 0, 0);
+            path.SetNode(node);
+            path.SetNode(node);
+            path.Purge();
+            Assert.Single(PathNodePool.nodePool, pooled => pooled == node);
+            PathNodePool.nodePool.Remove(node);
+        }
+
+        [Fact]
+        public void MoversLeaveTheGridWhenRemovedAndNothingIsPlacedPastItsEdge()
+        {
+            NavGrid grid = MakeGrid(false);
+            Assert.False(grid.PlaceStaticObject(new BaseObject { Grid_FootPrintX = 2 }, 4, 0));
+            Assert.True(grid.IsGridSpaceOccupied(-1, 2));
+
+            // More moves than the 25 cells: each removal gives its slot back.
+            for (int i = 0; i < 30; i++)
+            {
+                BaseObject mover = new BaseObject();
+                Assert.True(grid.PlaceDynamicObject(mover, 1, 1));
+                mover.Velocity = new Vector3(10, 0, 0);
+                grid.UpdateMap(1);
+                Assert.Same(mover, grid.GetGridUnit(2, 1));
+                Assert.True(grid.RemoveDynamicObject(mover.Grid_Position));
+                grid.UpdateMap(1);
+                Assert.Null(grid.GetGridUnit(2, 1));
+            }
+            Assert.Equal(0, grid.DynamicObjectCount);
+        }
     }
 
     public class CollisionTests
@@ -204,6 +250,32 @@ namespace StellarAttack.Tests
                 Point last = looping ? new Point(0, 0) : new Point(32, 16);
                 Assert.Equal(new List<Point> { new Point(32, 0), new Point(64, 0), new Point(0, 16), new Point(32, 16), last, looping ? new Point(32, 0) : last }, frames);
             }
+
+            // A scaled sprite still reads whole frames from the sheet.
+            AnimatedSprite scaled = new AnimatedSprite("TestSheet", 10);
+            scaled.LoadAssetData("Content/TestSheet.txt");
+            scaled.UpdateSpeed(10);
+            scaled.BuildCollision();
+            scaled.XScale = scaled.YScale = 2;
+            for (int i = 0; i < 4; i++)
+                scaled.Update(0.11f);
+            Assert.Equal(new Point(32, 16), new Point(scaled.sourceRectangle.X, scaled.sourceRectangle.Y));
+
+            // With randomizeLoop, each finished loop holds the first frame for 0 to 4 s.
+            AnimatedSprite random = new AnimatedSprite("TestSheet", 10);
+            random.LoadAssetData("Content/TestSheet.txt");
+            random.UpdateSpeed(10);
+            random.randomizeLoop = true;
+            int changes = 0;
+            Point at = Point.Zero;
+            for (int i = 0; i < 500; i++)
+            {
+                random.Update(0.11f);
+                if (new Point(random.sourceRectangle.X, random.sourceRectangle.Y) != at)
+                    changes++;
+                at = new Point(random.sourceRectangle.X, random.sourceRectangle.Y);
+            }
+            Assert.InRange(changes, 1, 400);
         }
 
         [Fact]
@@ -219,6 +291,36 @@ namespace StellarAttack.Tests
             parent.Update(2);
             Assert.Equal(new Vector3(20, 20, 0), parent.Position);
             Assert.Equal(new Vector3(20, 22, 0), child.Position);
+
+            // Each child keeps its offset from its own parent.
+            BaseObject offsetChild = new BaseObject(), grandchild = new BaseObject();
+            parent.AddChild(offsetChild, new Vector3(5, -5, 0));
+            offsetChild.AddChild(grandchild, new Vector3(1, 0, 0));
+            parent.SetPosition(new Vector2(10, 20));
+            Assert.Equal(new Vector3(15, 15, 0), offsetChild.Position);
+            Assert.Equal(new Vector3(16, 15, 0), grandchild.Position);
+        }
+
+        [Fact]
+        public void Object3DMovesOnceByItsVelocityAndTurnsBackToIdentity()
+        {
+            BaseObject3D ob = new BaseObject3D();
+            ob.Velocity = new Vector3(3, 0, 0);
+            ob.Update(2);
+            Assert.Equal(new Vector3(6, 0, 0), ob.Position);
+            ob.SetRotation(Vector3.Up, MathHelper.PiOver2);
+            Assert.NotEqual(Matrix.Identity, ob.RotationMatrix());
+            ob.SetRotation(Quaternion.Identity);
+            Assert.Equal(Matrix.Identity, ob.RotationMatrix());
+            Assert.Equal(Matrix.CreateTranslation(6, 0, 0), ob.WorldMatrix());
+        }
+
+        [Fact]
+        public void BlurKernelWeightsSumToOne()
+        {
+            Reactor.RMath.GaussianData data = Reactor.RMath.ComputeGaussianArray(1 / 800f, 0, 15, 4);
+            Assert.Equal(1f, System.Linq.Enumerable.Sum(data.Weights), 4);
+            Assert.Equal(data.Weights[1], data.Weights[2]);
         }
 
         [Fact]
@@ -234,6 +336,21 @@ namespace StellarAttack.Tests
             Assert.NotNull(made);
             Assert.NotSame(first, made);
             Assert.NotSame(second, made);
+        }
+    }
+
+    [Collection("Game")]
+    public class InputTests
+    {
+        public InputTests(GameFixture fixture) { fixture.Reset(); }
+
+        [Fact]
+        public void MousePositionIsReadInTheVirtualSpace()
+        {
+            // The window is 1280x720, so the 1600x960 virtual space is scaled by 0.8 and 0.75.
+            Microsoft.Xna.Framework.Input.Mouse.SetPosition(400, 300);
+            Assert.Equal(new Point(500, 400), Reactor.Input.Touch.GetTouchResponse().Position);
+            Assert.Equal(new Point(500, 400), Reactor.Input.Touch.GetMousePosition());
         }
     }
 

@@ -35,7 +35,7 @@ namespace StellarAttack.Tests
             string guid = null;
             for (int i = 0; i < Pads.Length; i++)
             {
-                int index = SDL_JoystickAttachVirtual(2, 6, 15, 0);
+                int index = Attach(i);
                 if (guid == null)
                 {
                     StringBuilder text = new StringBuilder(64);
@@ -43,12 +43,38 @@ namespace StellarAttack.Tests
                     guid = text.ToString(0, 4) + "0000" + text.ToString(8, text.Length - 8);
                     SDL_JoystickDetachVirtual(index);
                     SDL_GameControllerAddMapping(guid + ",Virtual,a:b0,b:b1,x:b2,y:b3,back:b4,guide:b5,start:b6,leftstick:b7,rightstick:b8,leftshoulder:b9,rightshoulder:b10,dpup:b11,dpdown:b12,dpleft:b13,dpright:b14,leftx:a0,lefty:a1,rightx:a2,righty:a3,lefttrigger:a4,righttrigger:a5,");
-                    index = SDL_JoystickAttachVirtual(2, 6, 15, 0);
+                    index = Attach(i);
                 }
                 Pads[i] = SDL_JoystickOpen(index);
                 typeof(GamePad).GetMethod("AddDevice", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { index });
             }
             ReleaseAll();
+        }
+
+        /// <summary>
+        /// Attaches a virtual game controller with 6 axes and 15 buttons whose rumble is recorded
+        /// in Rumble[pad] (low-frequency motor, 0 to 65535).
+        /// </summary>
+        int Attach(int pad)
+        {
+            VirtualJoystickDesc desc = new VirtualJoystickDesc
+            {
+                version = 1, type = 2, naxes = 6, nbuttons = 15,
+                userdata = (IntPtr)pad, Rumble = Marshal.GetFunctionPointerForDelegate(recordRumble),
+            };
+            return SDL_JoystickAttachVirtualEx(ref desc);
+        }
+
+        public static ushort[] Rumble = new ushort[3];
+        delegate int RumbleCallback(IntPtr userdata, ushort low, ushort high);
+        static readonly RumbleCallback recordRumble = (pad, low, high) => { Rumble[(int)pad] = low; return 0; };
+
+        [StructLayout(LayoutKind.Sequential)]
+        struct VirtualJoystickDesc
+        {
+            public ushort version, type, naxes, nbuttons, nhats, vendor_id, product_id, padding;
+            public uint button_mask, axis_mask;
+            public IntPtr name, userdata, Update, SetPlayerIndex, Rumble, RumbleTriggers, SetLED, SendEffect;
         }
 
         // SDL game controller buttons as mapped above.
@@ -83,11 +109,14 @@ namespace StellarAttack.Tests
             SDL_JoystickUpdate();
         }
 
-        /// <summary>Runs the game's whole per-frame update, as its loop does, for dt seconds.</summary>
+        /// <summary>
+        /// Runs the game's whole per-frame update, as its loop does, for dt seconds rounded to whole
+        /// ticks (1/60 s gives the game's own fixed step of 166667 ticks).
+        /// </summary>
         public void Frame(float dt)
         {
             typeof(Game1).GetMethod("Update", BindingFlags.NonPublic | BindingFlags.Instance)
-                .Invoke(Game, new object[] { new GameTime(TimeSpan.Zero, TimeSpan.FromSeconds(dt)) });
+                .Invoke(Game, new object[] { new GameTime(TimeSpan.Zero, TimeSpan.FromTicks((long)Math.Round(dt * TimeSpan.TicksPerSecond))) });
         }
 
         public void Frames(int count, float dt = 1 / 60f)
@@ -137,7 +166,7 @@ namespace StellarAttack.Tests
         }
 
         const string SDL = "libSDL2-2.0.so.0";
-        [DllImport(SDL)] static extern int SDL_JoystickAttachVirtual(int type, int naxes, int nbuttons, int nhats);
+        [DllImport(SDL)] static extern int SDL_JoystickAttachVirtualEx(ref VirtualJoystickDesc desc);
         [DllImport(SDL)] static extern int SDL_JoystickDetachVirtual(int deviceIndex);
         [DllImport(SDL)] static extern Guid SDL_JoystickGetDeviceGUID(int deviceIndex);
         [DllImport(SDL)] static extern void SDL_JoystickGetGUIDString(Guid guid, StringBuilder text, int size);

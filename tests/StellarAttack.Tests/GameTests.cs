@@ -159,18 +159,24 @@ namespace StellarAttack.Tests
             Assert.Same(player, enemy.killedBy);
             Assert.Equal(1, player.GetScore());
 
-            // Holding fire shoots at the fire rate until the gun overheats, then nothing for 3 s.
+            // Holding fire shoots at the fire rate until the gun overheats, then nothing for 3 s;
+            // the pad rumbles at full strength and stops once its rumble time runs out.
             f.Frames(120);
             f.Press(0, GameFixture.A);
             float held = 0;
             for (; held < 8 && player.OverheatRecoveryTime <= 0; held += 1 / 60f)
                 f.Frame(1 / 60f);
             Assert.InRange(held, 4f, 5.5f);
+            Assert.Equal(65535, GameFixture.Rumble[0]);
             int shots = player.ShotsFired;
             Assert.True(shots >= 10);
             f.Frames(170);
             Assert.Equal(shots, player.ShotsFired);
-            f.Frames(60);
+            f.Release(0, GameFixture.A);
+            f.Frames(20);
+            Assert.Equal(0, GameFixture.Rumble[0]);
+            f.Press(0, GameFixture.A);
+            f.Frames(40);
             f.Release(0, GameFixture.A);
             Assert.True(player.ShotsFired > shots);
         }
@@ -250,20 +256,22 @@ namespace StellarAttack.Tests
             Hold(0, GameFixture.A, 1 / 60f);
             Assert.Equal(GameState.AdjustTitleSafe, classicGame.CurrentState);
 
+            // A held direction steps once every 0.3 s.
             Hold(0, GameFixture.DpadDown, 1f);
             Rectangle shrunk = Render.g_Render.GetDrawArea();
-            Assert.True(shrunk.Y > start.Y);
+            Assert.Equal(start.Y + 3, shrunk.Y);
             Assert.Equal(start.Height - 2 * (shrunk.Y - start.Y), shrunk.Height);
-            Hold(0, GameFixture.DpadDown, 3f);
+            Hold(0, GameFixture.DpadDown, 40f);
             Assert.Equal(119, Render.g_Render.GetDrawArea().Y);
-            Hold(0, GameFixture.DpadUp, 4f);
+            Hold(0, GameFixture.DpadUp, 40f);
             Assert.Equal(0, Render.g_Render.GetDrawArea().Y);
 
-            Hold(0, GameFixture.DpadRight, 5f);
+            Hold(0, GameFixture.DpadRight, 65f);
             Assert.Equal(199, Render.g_Render.GetDrawArea().X);
-            Hold(0, GameFixture.DpadLeft, 5f);
+            Hold(0, GameFixture.DpadLeft, 65f);
             Assert.Equal(0, Render.g_Render.GetDrawArea().X);
 
+            f.Frames(20);
             Hold(0, GameFixture.B, 1 / 60f);
             f.Frame(1 / 60f);
             Assert.Equal(GameState.Pause, classicGame.CurrentState);
@@ -301,7 +309,7 @@ namespace StellarAttack.Tests
             Assert.Equal(720, f.Game.GraphicsDevice.PresentationParameters.BackBufferHeight);
 
             EngineOptionData other = new EngineOptionData { ScreenWidth = 1024, ScreenHeight = 600, bDisableSFX = true };
-            ReactorIO.DeleteFile("engine.ini");
+            // The shorter file replaces the first one whole.
             using (var file = ReactorIO.WriteFile("engine.ini"))
                 serializer.Serialize(file, other);
             GameFixture.Set(typeof(SettingsManager), "_engineSettings", null);

@@ -340,6 +340,21 @@ namespace StellarAttack.Tests
         }
 
         [Fact]
+        public void EnemiesHomeFasterEachLevelAndSlowerWithShields()
+        {
+            // Level 20 moves 50% faster than the base 80 units a second; a shield slows it to 65%.
+            foreach (int shield in new[] { 1, 2 })
+            {
+                Enemy enemy = BaseFloaterT<Enemy>.Get();
+                enemy.LoadContent();
+                enemy.Spawn(new Vector2(800, 300), 20, shield);
+                enemy.Update(1 / 60f);
+                Assert.Equal(shield == 1 ? 120f : 78f, enemy.Velocity.Length(), 2);
+                enemy.bIsVisible = false;
+            }
+        }
+
+        [Fact]
         public void EnemiesDamageTurretsAndTheLastDeathShowsGameOverThenAttract()
         {
             Join(0);

@@ -44,7 +44,8 @@ namespace Reactor.Content
         public static FileStream WriteFile(string file)
         {
             ReactorIO.EnforceDirectoryStructure(file);
-            return IO.OpenFile(file, FileMode.OpenOrCreate, FileAccess.Write);
+            // Create truncates an existing file, so no old bytes stay after the new data.
+            return IO.OpenFile(file, FileMode.Create, FileAccess.Write);
         }
 
 

@@ -25,9 +25,8 @@ namespace Reactor.Input
         public static Point GetMousePosition()
         {
             MouseState mouse = Mouse.GetState();
-            // This multiplies by the scale where GetTouchResponse divides, so the two methods
-            // return different coordinates for the same mouse position.
-            Point p = new Point((int)(mouse.X * Render.g_Render.GetWidthOffset()), (int)(mouse.Y * Render.g_Render.GetHeightOffset()));
+            // Divides by the render scale, as GetTouchResponse does, to give virtual coordinates.
+            Point p = new Point((int)(mouse.X / Render.g_Render.GetWidthOffset()), (int)(mouse.Y / Render.g_Render.GetHeightOffset()));
             return p;
         }
     }

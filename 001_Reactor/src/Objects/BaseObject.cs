@@ -67,6 +67,7 @@ namespace Reactor.Objects
             }
             Children[Children.Length - 1] = ob;
             ob.Parent = this;
+            ob.ParentOffset = offset;
 
         }
 
@@ -91,8 +92,8 @@ namespace Reactor.Objects
         }
 
         /// <summary>
-        /// Children receive the parent's raw coordinates, so each adds its own ParentOffset; the
-        /// offset passed to AddChild is never stored.
+        /// Children receive this object's position, and each adds the ParentOffset that AddChild
+        /// stored.
         /// </summary>
         public void SetPosition(float x, float y, float z)
         {
@@ -105,7 +106,7 @@ namespace Reactor.Objects
             {
                 foreach (BaseObject ob in this.Children)
                 {
-                    ob.SetPosition(x, y, z);
+                    ob.SetPosition(Position.X, Position.Y, Position.Z);
                 }
             }
         }

@@ -14,11 +14,10 @@ namespace Reactor.Objects
             return objectPool.Get();
         }
 
-        /// <summary>
-        /// Throws when Get has never run for T, because the pool is still null.
-        /// </summary>
         public static void Recycle(T ob)
         {
+            if (objectPool == null)
+                objectPool = new FreeList<T>();
             objectPool.Insert(ob);
         }
     }

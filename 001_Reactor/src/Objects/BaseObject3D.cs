@@ -27,7 +27,6 @@ namespace Reactor.Objects
 		public Matrix[] baseTransforms;
 
 
-		private Matrix[] transforms;
 		public Quaternion rotation = Quaternion.Identity;
 		public Vector3 scale = Vector3.One;
 
@@ -57,7 +56,7 @@ namespace Reactor.Objects
 		{
 			texture = ReactorContent.LoadTexture(Asset);
 		}
-		public virtual void LoadContent()
+		public override void LoadContent()
 		{
 			// Needs asset to be set first; the bone transforms below are sized from the loaded
 			// model.
@@ -72,6 +71,7 @@ namespace Reactor.Objects
 				// Absolute transforms place each mesh in model space, so a mesh is positioned by
 				// its parent bone's entry in this array.
 				baseMesh.CopyAbsoluteBoneTransformsTo(baseTransforms);
+				base.LoadContent();
 		}
 
 		public void SetRenderEffect(Shader customEffect)
@@ -82,10 +82,9 @@ namespace Reactor.Objects
 		public override void Update(float dt)
 		{
 			base.Update(dt);
-			Position += Velocity * dt;
 		}
 
-		public virtual void Draw()
+		public override void Draw()
 		{
 			foreach (ModelMesh mesh in baseMesh.Meshes)
 			{
@@ -143,6 +142,7 @@ namespace Reactor.Objects
 					}
 					mesh.Draw();
 			}
+			base.Draw();
 		}
 
 		public Matrix RotationMatrix()
@@ -192,27 +192,12 @@ namespace Reactor.Objects
 		}
         public void UpdateWorldMatrix()
         {
-            if (transforms == null)
-            {
-                if (baseMesh != null)
-                {
-                    transforms = new Matrix[baseMesh.Bones.Count];
-                    // Only bone 0 is used below, as the model's root offset; with no model the
-                    // identity matrix is used.
-                    baseMesh.CopyBoneTransformsTo(transforms);
-                }
-                else
-                {
-                    transforms = new Matrix[1];
-                    transforms[0] = Matrix.Identity;
-                }
-            }
             // Checked before the matrix getters, since they update the caches; order is scale,
-            // then rotate, then translate.
+            // then rotate, then translate. The model's root bone is not part of it, because Draw
+            // applies it through the absolute bone transforms.
             if (cache_Position != Position || cache_Scale != scale || cache_Rotation != rotation)
             {
                 this.worldMatrix =
-                    transforms[0] *
                     ScaleMatrix() *
                     RotationMatrix() *
                     TranslationMatrix();
@@ -249,15 +234,15 @@ namespace Reactor.Objects
         {
             this.rotation = q;
             this.rotation.Normalize();
-            // Resets the cache so the next RotationMatrix call sees a difference and rebuilds,
-            // unless the new rotation is the identity.
-            this.cache_Rotation = Quaternion.Identity;
+            // Resets the cache to a zero quaternion, which no rotation equals, so the next
+            // RotationMatrix call always rebuilds.
+            this.cache_Rotation = new Quaternion();
         }
 
         public void SetRotation(Vector3 axis, float angle)
         {
             this.rotation = Quaternion.Normalize(Quaternion.CreateFromAxisAngle(axis, angle));
-            this.cache_Rotation = Quaternion.Identity;
+            this.cache_Rotation = new Quaternion();
         }
 
 		

@@ -150,6 +150,8 @@ namespace Reactor.Rendering
             
             targetRectangle = new Rectangle(0, 0, CustomWidth, CustomHeight);
           
+            final2DTarget.Dispose();
+            final3DTarget.Dispose();
             final2DTarget = new RenderTarget2D(g_GraphicsDevice, CustomWidth, CustomHeight);
             final3DTarget = new RenderTarget2D(g_GraphicsDevice, CustomWidth, CustomHeight, false, SurfaceFormat.Color, g_GraphicsDevice.PresentationParameters.DepthStencilFormat);
 
@@ -281,9 +283,9 @@ namespace Reactor.Rendering
             draw2DCount++;
             Rectangle drawRectangle = destRect;
 
-            // Only the phone and custom resolutions are rescaled here. Xbox and PC draw
-            // destination rectangles unchanged.
-            if (g_TargetPlatform == TargetPlatform.WP7 || g_TargetPlatform == TargetPlatform.Custom)
+            // The phone, Xbox and custom resolutions are all rescaled here from the 1600x960
+            // virtual space to the target size.
+            if (g_TargetPlatform == TargetPlatform.WP7 || g_TargetPlatform == TargetPlatform.Xbox || g_TargetPlatform == TargetPlatform.Custom)
             {
                 float drawPivotX = 0;
                 if (bRespectAspectRatio)

@@ -60,12 +60,11 @@ namespace StellarAttack.Actors
 
             this.Rotation += -(float)Math.Sin(wiggleRotation) * .5f;
 
+            // moveSpeed already holds the level and shield ratios.
             Vector2 rotVel = this.Get2DRotation() * this.moveSpeed;
 
-            // _speedRatio is applied again here on top of moveSpeed, so level scaling counts
-            // twice.
-            this.Velocity.X = rotVel.X * this._speedRatio;
-            this.Velocity.Y = rotVel.Y * this._speedRatio;
+            this.Velocity.X = rotVel.X;
+            this.Velocity.Y = rotVel.Y;
         }
 
         public override void DrawAdditive()

@@ -503,8 +503,8 @@ namespace StellarAttack.Actors
 			
 				GamePadState gamePadState = GamePad.GetState(ControllerIndex);
 
-				// Vibration strength is capped at 1 while the remaining rumble time counts down.
-				// It is not reset to zero here once the time runs out.
+				// Vibration strength is capped at 1 while the remaining rumble time counts down,
+				// and goes back to zero once the time runs out.
 				if (rumbleTime > 0)
 				{
 					float rumble = rumbleTime;
@@ -514,6 +514,10 @@ namespace StellarAttack.Actors
 					}
 					GamePad.SetVibration(ControllerIndex, rumble, rumble);
 					rumbleTime -= dt;
+					if (rumbleTime <= 0)
+					{
+						SetRumble(0.0f);
+					}
 				}
 
 				float dpadSpeed = 150.0f;

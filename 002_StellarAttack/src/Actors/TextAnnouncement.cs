@@ -68,7 +68,7 @@ namespace StellarAttack.Actors
             if (!this.bIsVisible)
                 return;
 
-            Vector2 size = StellarGame.LCDFont.MeasureString(this.Text);
+            Vector2 size = ClassicMainGame.ScoreFontSmall.MeasureString(this.Text);
             // Half the text size is used as the draw origin, centering the text on the position.
             size *= 0.5f;
             float scale = 1.0f;

@@ -200,8 +200,8 @@ namespace Reactor.AI.Pathing
 
         public bool IsGridSpaceOccupied(int GridX, int GridY)
         {
-            // A cell counts as occupied when it is blocked or holds an object.
-            if (map[GridX, GridY].bIsBlocked || GetGridUnit(GridX, GridY) != null)
+            // A cell counts as occupied when it is outside the map, blocked or holds an object.
+            if (!IsPointValid(GridX, GridY) || map[GridX, GridY].bIsBlocked || GetGridUnit(GridX, GridY) != null)
             {
                 return true;
             }
@@ -247,13 +247,15 @@ namespace Reactor.AI.Pathing
         public bool RemoveStaticObject(int GridX, int GridY)
         {
             // setup all grid spaces for this object
-            BaseObject Grid_Object = map[GridX, GridY].objectReference;          
+            BaseObject Grid_Object = GetGridUnit(GridX, GridY);
+            if (Grid_Object == null)
+                return false;
         
             for (int x = 0; x < Grid_Object.Grid_FootPrintX; x++)
             {
                 for (int y = 0; y < Grid_Object.Grid_FootPrintY; y++)
                 {
-                    map[GridX + x, GridY + y].objectReference = null;
+                    map[Grid_Object.Grid_Position.X + x, Grid_Object.Grid_Position.Y + y].objectReference = null;
                 }
             }
 
@@ -317,10 +319,17 @@ namespace Reactor.AI.Pathing
         }
 
         /// <summary>
-        /// Clears only the cell; the object stays in DynamicObjects and keeps updating.
+        /// Clears the cell and takes the object out of DynamicObjects, moving the last one into its
+        /// slot.
         /// </summary>
         public bool RemoveDynamicObject(Point gridPos)
         {
+            int index = System.Array.IndexOf(DynamicObjects, map[gridPos.X, gridPos.Y].objectReference, 0, DynamicObjectCount);
+            if (index >= 0)
+            {
+                DynamicObjects[index] = DynamicObjects[--DynamicObjectCount];
+                DynamicObjects[DynamicObjectCount] = null;
+            }
             map[gridPos.X, gridPos.Y].objectReference = null;
 
             return true;
@@ -337,7 +346,7 @@ namespace Reactor.AI.Pathing
 
         /// <summary>
         /// Moving objects update before static ones; an object takes its new cell only when that
-        /// cell is inside the map and empty, otherwise its grid position stays behind.
+        /// cell is inside the map, not blocked and empty, otherwise its grid position stays behind.
         /// </summary>
         public void UpdateMap(float dt)
         {
@@ -357,7 +366,7 @@ namespace Reactor.AI.Pathing
                     {
                         if (IsPointValid(newGridPos.X, newGridPos.Y))
                         {
-                            if (map[newGridPos.X, newGridPos.Y].objectReference == null)
+                            if (!IsGridSpaceOccupied(newGridPos.X, newGridPos.Y))
                             {
                                 map[newGridPos.X, newGridPos.Y].objectReference = navUnit.objectReference;
                                 map[newGridPos.X, newGridPos.Y].objectReference.Grid_Position = newGridPos;
@@ -388,6 +397,11 @@ namespace Reactor.AI.Pathing
                     spritePos = this.ConvertToWorldCoords(x, y);
                     if (map[x, y].bIsBlocked)
                     {
+                        DebugBlockedSprite.SetPosition(spritePos);
+                        DebugBlockedSprite.Draw();
+                    }
+                    else if (map[x, y].objectReference != null)
+                    {
                         DebugFullSprite.SetPosition(spritePos);
                         DebugFullSprite.Draw();
                     }
@@ -416,6 +430,11 @@ namespace Reactor.AI.Pathing
                     {
                         spritePos = this.ConvertToWorldCoords(y, x);
                         if (map[y, x].bIsBlocked)
+                        {
+                            DebugBlockedSprite.SetPosition(spritePos);
+                            DebugBlockedSprite.Draw();
+                        }
+                        else if (map[y, x].objectReference != null)
                         {
                             DebugFullSprite.SetPosition(spritePos);
                             DebugFullSprite.Draw();

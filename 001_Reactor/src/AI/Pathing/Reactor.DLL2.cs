@@ -146,9 +146,10 @@ namespace Reactor.AI.Pathing
         {
             if (pathList == null)
             {
-                // Pathing is built lazily on first use; if it fails validation, pathList stays
-                // null and the indexing below throws.
-                refreshPathing();
+                // Pathing is built lazily on first use; if it fails validation, there is no path
+                // to follow, so the npc stays where it is.
+                if (!refreshPathing())
+                    return currentPoint;
             }
 
             Point neighCheck = Point.Zero;

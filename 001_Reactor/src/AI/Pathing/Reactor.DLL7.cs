@@ -26,9 +26,11 @@ namespace Reactor.AI.Pathing
        // Sets a value at a index - where an index represents a grid point in the nav grid.
         public void SetNode(PathNode node)
         {
-            // Setting the same cell twice leaves the old node in activeNodes, and Purge then pools
-            // it again.
+            // A node already set for this cell leaves activeNodes first, so Purge pools each node
+            // once.
             int iNodeRef = node.getNodeName(ref GridReference);
+            if (pathData[iNodeRef] != null)
+                activeNodes.Remove(pathData[iNodeRef]);
             pathData[iNodeRef] = node;
             activeNodes.Add(node);
         }

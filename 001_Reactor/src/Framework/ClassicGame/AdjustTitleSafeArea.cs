@@ -47,8 +47,8 @@ namespace Reactor.Framework.ClassicGame
         public void CheckInput(PlayerIndex playerIndex)
         {
 
-            // Debounces input: at least 0.3 seconds must pass between adjustments, yet the timer
-            // is never reset here.
+            // Debounces input: at least 0.3 seconds must pass between adjustments; each
+            // adjustment resets the timer.
             if (this.timeSinceButton < 0.3f)
             {
                 return;
@@ -69,6 +69,7 @@ namespace Reactor.Framework.ClassicGame
             // The area is grown or shrunk by one pixel on each side, so it stays centred.
             if (currentState.DPad.Up == ButtonState.Pressed || currentState.ThumbSticks.Left.Y > 0.1f)
             {
+                this.timeSinceButton = 0;
                 Rectangle useRect = Render.g_Render.GetDrawArea();
                 
                 useRect.Y -= 1;
@@ -81,6 +82,7 @@ namespace Reactor.Framework.ClassicGame
             {
 
 
+                this.timeSinceButton = 0;
                 Rectangle useRect = Render.g_Render.GetDrawArea();
                
                 useRect.Y +=1;
@@ -92,6 +94,7 @@ namespace Reactor.Framework.ClassicGame
 
             if (currentState.DPad.Left == ButtonState.Pressed || currentState.ThumbSticks.Left.X <-0.1f)
             {
+                this.timeSinceButton = 0;
                 Rectangle useRect = Render.g_Render.GetDrawArea();
                 useRect.X -=1;
                 useRect.Width += 2;
@@ -106,6 +109,7 @@ namespace Reactor.Framework.ClassicGame
 
             else if (currentState.DPad.Right == ButtonState.Pressed || currentState.ThumbSticks.Left.X > 0.1f)
             {
+                this.timeSinceButton = 0;
                 Rectangle useRect = Render.g_Render.GetDrawArea();
                 useRect.X += 1;
                 useRect.Width -= 2;

@@ -430,7 +430,7 @@ namespace Reactor.Framework.ClassicGame
 
                     foreach (ControllerItem item in ControllerMapping.Values)
                     {
-                        Vector2 size = ClassicMainGame.ScoreFont.MeasureString(item.function);
+                        Vector2 size = ClassicMainGame.ScoreFontSmall.MeasureString(item.function);
                         // The origin centres the label vertically; X picks the anchor: 0 for Left,
                         // half-width for Center, full width for Right.
                         Vector2 origin = size;
@@ -440,8 +440,6 @@ namespace Reactor.Framework.ClassicGame
                         else if (item.alignment == ControllerItemAlign.Center)
                             origin.X *= 0.5f;
 
-                        // Labels are measured with ScoreFont but drawn with ScoreFontSmall, so the
-                        // alignment offsets come from the larger font.
                         Render.g_Render.DrawStringBorder(item.function, ClassicMainGame.ScoreFontSmall, item.Position, controllerImage.drawColor, 0f, origin, 1f, 1f, new Color(0, 0, 0, (int)controllerImage.drawColor.A));
                     }
 

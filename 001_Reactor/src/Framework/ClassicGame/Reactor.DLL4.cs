@@ -133,7 +133,7 @@ namespace Reactor.Framework.ClassicGame {
             }
             else if (gamePadState.Buttons.A == ButtonState.Pressed)
             {
-                // Runs again every frame while A is held, because the timer is not reset here.
+                timeSinceButton = 0;
                 Guide.ShowSignIn(4, true);
             }
         }
@@ -228,7 +228,6 @@ namespace Reactor.Framework.ClassicGame {
                 }
                 else
                 {
-                    background.Draw();
                     buyScreenImage.Draw();
                 }
             }
