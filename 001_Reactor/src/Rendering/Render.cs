@@ -136,8 +136,6 @@ namespace Reactor.Rendering
         /// </summary>
         public void SetCustomResolution(int width, int height)
         {
-            // Switching to Custom makes Draw apply scaling even on platforms that were unscaled
-            // before.
             g_TargetPlatform = TargetPlatform.Custom;
             CustomHeight = height;
             CustomWidth = width;
