@@ -1,23 +1,6 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Reactor.Rendering;
-namespace Reactor.Objects{
-public class RModel : BaseObject3D
-{
-    public RModel(string Asset) { asset = Asset; }
-
-    public override void Update(float dt)
-    {
-        base.Update(dt);        
-    }
-
-    public override void Draw()
-    {
-        base.Draw();
-    }
-}
-}
-
 namespace Reactor.Objects {
 /// <summary>
 /// Perspective camera whose view matrix is the inverse of its own world transform.
