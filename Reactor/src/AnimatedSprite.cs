@@ -115,7 +115,7 @@ namespace Reactor
                     this.LoadAssetData("Content\\" + asset + ".txt");
                 }
                 // FPS of zero gives an infinite gap, so the animation never advances.
-                timeBetweenFrames = 1.0f / ((float)FPS);
+                timeBetweenFrames = 1.0f / FPS;
 				
 				CurrentFrame = 0;
 				// With no frame size in the file, the whole texture is one frame.

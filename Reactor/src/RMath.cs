@@ -35,7 +35,7 @@ namespace Reactor
             int x = QuickRandom.GetRandInt(min, max);
             // The result is relative to max, not to the range. For min 0, max 100 and a draw of
             // 25, it returns 0.25. max must not be zero.
-            return (float)x / (float)max;
+            return x / (float)max;
         }
 
         /// <summary>

@@ -116,8 +116,8 @@ namespace Reactor
                     {
                         // Box corners around the centre; e.g. a 64x32 texture at XScale 2 gives
                         // corners at (±64, ±16).
-                        float xHalf = ((float)(texWidth * XScale) / 2.0f);
-                        float yHalf = ((float)(texHeight * YScale) / 2.0f);
+                        float xHalf = ((texWidth * XScale) / 2.0f);
+                        float yHalf = ((texHeight * YScale) / 2.0f);
                         // Noting the scale used lets Update rebuild the hull only when XScale or
                         // YScale changes.
                         Cached_XScale = XScale;
@@ -132,12 +132,12 @@ namespace Reactor
                     else if (collisionType == Collisiontype.Spherical)
                     {
                         
-                        float rad = (float)(GetWidth() / 2);
+                        float rad = GetWidth() / 2;
                         for (int i = 0; i < 6; i++)
                         {
                             // Each step is 60 degrees (pi / 3), so six points make a hexagon
                             // starting at the top, with its points rounded to whole pixels.
-                            float tempRad = (float)((Math.PI / (180.0f / 60.0f)) * (float)i);
+                            float tempRad = (float)((Math.PI / (180.0f / 60.0f)) * i);
                             Vector2 vecTemp = new Vector2((float)Math.Sin(tempRad), -(float)Math.Cos(tempRad));
 
                             vecTemp = vecTemp * rad;
@@ -259,7 +259,7 @@ namespace Reactor
                     // Compares squared distances to avoid a square root; e.g. width 40 gives
                     // radius 20, so centres within 20 units collide. Only this sprite's size is
                     // used.
-                    float rad = (float)(GetWidth() / 2);
+                    float rad = GetWidth() / 2;
                     rad *= rad;
                     Vector3 dis = Position - collider.Position;
                     if (dis.LengthSquared() > rad)
@@ -283,8 +283,8 @@ namespace Reactor
 				// Drawing uses Origin, so the integer position is the sprite's centre on screen.
 				destRectangle.X = (int)Position.X;
 				destRectangle.Y = (int)Position.Y;
-				destRectangle.Width = (int)((float)sourceRectangle.Width * XScale);
-				destRectangle.Height = (int)((float)sourceRectangle.Height * YScale);
+				destRectangle.Width = (int)(sourceRectangle.Width * XScale);
+				destRectangle.Height = (int)(sourceRectangle.Height * YScale);
 			}
 
 			public override void Draw()
@@ -305,10 +305,10 @@ namespace Reactor
             {
                 Vector2 debugPos = new Vector2(Position.X, Position.Y);
           
-                float rad = (float)(GetWidth() / 2);
+                float rad = GetWidth() / 2;
                 for (int i = 0; i < 6; i++)
                 {
-                    float tempRad = (float)((Math.PI / (180.0f / 60.0f)) * (float)i);
+                    float tempRad = (float)((Math.PI / (180.0f / 60.0f)) * i);
                     Vector2 vecTemp = new Vector2((float)Math.Sin(tempRad), -(float)Math.Cos(tempRad));
 
                     vecTemp = vecTemp * rad;

@@ -385,7 +385,7 @@ namespace StellarAttack
                             activePlayers = 4;
                         }
 
-                        float difficultyAdjust = ((float)activePlayers) / 4f;
+                        float difficultyAdjust = activePlayers / 4f;
 
                         // Wave size grows 5 per level scaled by the share of assigned players.
                         // Example: level 10 with 2 players gives 20 + (int)(10*5*0.5) = 45 units,
@@ -423,7 +423,7 @@ namespace StellarAttack
                         // Spawn speed ramps with the square of the level and saturates at level
                         // 10, since 10*10/100 = 1. The clamp to 1000 has no effect once
                         // levelSpawnAmount is capped at 1.
-                        float level = ((float)(currentLevel * currentLevel));
+                        float level = currentLevel * currentLevel;
                         if (level > 1000)
                             level = 1000;
 
@@ -1114,7 +1114,7 @@ namespace StellarAttack
 
                 // Efficiency is score per shot as a percentage. With zero shots the division gives
                 // infinity or NaN, and the clamp falls back to showing 100.
-                int efficiency = (int)(((float)players[i].GetScore() / shots) * 100.0f);
+                int efficiency = (int)((players[i].GetScore() / shots) * 100.0f);
                 if (efficiency > 50000 || efficiency < -50000)
                     efficiency = 100;
 

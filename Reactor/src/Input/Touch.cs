@@ -18,7 +18,7 @@ namespace Reactor.Input
             TouchResponse response = new TouchResponse();
             MouseState mouse = Mouse.GetState();
             // Divides by the render scale to map window pixels back to virtual coordinates.
-            response.Position = new Point((int)((float)mouse.X / Render.g_Render.GetWidthOffset()), (int)((float)mouse.Y / Render.g_Render.GetHeightOffset()));
+            response.Position = new Point((int)(mouse.X / Render.g_Render.GetWidthOffset()), (int)(mouse.Y / Render.g_Render.GetHeightOffset()));
             response.isTouching = (mouse.LeftButton == ButtonState.Pressed);
             return response;
         }

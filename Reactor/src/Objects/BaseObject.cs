@@ -88,7 +88,7 @@ namespace Reactor.Objects
 
         public void SetPosition(Point position)
         {
-            SetPosition((float)position.X, (float)position.Y, 0f);
+            SetPosition(position.X, position.Y, 0f);
         }
 
         /// <summary>

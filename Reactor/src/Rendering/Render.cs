@@ -291,7 +291,7 @@ namespace Reactor.Rendering
                     // Horizontal shift for aspect-correct drawing. At 1280x720 the min scale is
                     // 0.75, so the shift is (1280 - 960) * 0.125 = 40 pixels. At 800x480 it is
                     // (800 - 400) * 0.125 = 50.
-                    drawPivotX = (CustomWidth - (((float)CustomWidth) * GetMinScale()));
+                    drawPivotX = (CustomWidth - (CustomWidth * GetMinScale()));
                     drawPivotX *= 0.125f;
 
                     drawRectangle.X = (int)drawPivotX + (int)(drawRectangle.X * GetMinScale());
@@ -314,7 +314,7 @@ namespace Reactor.Rendering
             }
 
             //If you use LayerDepth, you have to use SpriteSortMode.FrontToBack.
-            batch.Draw(image, drawRectangle, srcRect, color, rotation, origin, SpriteEffects.None, (float)layerDepth / max2DDepth);
+            batch.Draw(image, drawRectangle, srcRect, color, rotation, origin, SpriteEffects.None, layerDepth / max2DDepth);
         }
 
         public void DrawString(string text, SpriteFont font, Vector2 position, Color color)

@@ -81,7 +81,7 @@ namespace StellarAttack.Actors
 
             // Level is scaled into 0..1 over 50 levels; for example level 25 gives 0.5, so
             // downward speed is Lerp(50,100,0.5) = 75.
-            float percent = (float)level / 50f;
+            float percent = level / 50f;
             if (percent > 1)
             {
                 percent = 1;

@@ -192,7 +192,7 @@ namespace StellarAttack.Actors.Enemies
             else
             {
                 this.additiveOverlay.drawColor = Color.White;
-                float hitPointPercent = (float)this.HitPoints / (float)this.StartingHitPoints;
+                float hitPointPercent = this.HitPoints / (float)this.StartingHitPoints;
 
                 // Below a quarter of its hit points the boss flashes red continuously and loops
                 // twice as fast.
