@@ -57,7 +57,6 @@ namespace Reactor
                 {
                     // A negative controller index marks no pad bound, so rumble is skipped.
                     if ((int)(this.ControllerIndex) < 0) { return; }
-                    GamePadState gps = GamePad.GetState(ControllerIndex);
                     GamePad.SetVibration(this.ControllerIndex, rumbleAmount, rumbleAmount);
                 }
 

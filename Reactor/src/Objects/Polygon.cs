@@ -83,8 +83,6 @@ namespace Reactor.Objects
         {
             bool Intersects = true;
             bool WillIntersect = true;
-            int edgeCountA = Edges.Count;
-            int edgeCountB = collider.Edges.Count;
             float minIntervalDisance = float.PositiveInfinity;
             Vector2 translationAxis = new Vector2();
             intPolyCollision(collider, velocity, parentVelocity, ref Intersects, ref WillIntersect, ref translationAxis, ref minIntervalDisance);

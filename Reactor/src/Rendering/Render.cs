@@ -27,8 +27,7 @@ namespace Reactor.Rendering
         public SpriteFont debugFont;
         public Rectangle targetRectangle = Rectangle.Empty;
         /// <summary>
-        /// Layout coordinates are written against this size. The scale getters divide by the same
-        /// 1600 and 960.
+        /// Layout coordinates are written against this size, and the scale getters divide by it.
         /// </summary>
         public static int VirtualWidth = 1600;
         public static int VirtualHeight = 960;
@@ -231,13 +230,13 @@ namespace Reactor.Rendering
         public float GetWidthOffset()
         {
             // Example: width 1280 gives 0.8, and height 720 gives 0.75.
-            if (calcWidthOffset < 0) calcWidthOffset = CustomWidth / 1600f;
+            if (calcWidthOffset < 0) calcWidthOffset = CustomWidth / (float)VirtualWidth;
             return calcWidthOffset;
         }
 
         public float GetHeightOffset()
         {
-            if (calcHeightOffset < 0) calcHeightOffset = CustomHeight / 960f;
+            if (calcHeightOffset < 0) calcHeightOffset = CustomHeight / (float)VirtualHeight;
             return calcHeightOffset;
         }
 

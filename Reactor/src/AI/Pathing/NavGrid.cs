@@ -93,10 +93,7 @@ namespace Reactor.AI.Pathing
 
         public bool refreshPathing()
         {
-            bool success = false;                        
-            success = pathManager.refreshPathing();            
-
-            return success;
+            return pathManager.refreshPathing();
            
         }
 
@@ -275,18 +272,15 @@ namespace Reactor.AI.Pathing
             }
 
             // setup all grid spaces for this object
-            BaseObject Grid_Object = unit;
-
-           
             for (int x = 0; x < unit.Grid_FootPrintX; x++)
             {
                 for (int y = 0; y < unit.Grid_FootPrintY; y++)
                 {
-                    map[GridX + x, GridY + y].objectReference = Grid_Object;     
+                    map[GridX + x, GridY + y].objectReference = unit;
                 }
             }
 
-            StaticObjects.Add(Grid_Object);
+            StaticObjects.Add(unit);
 
             unit.Grid_Position = new Point(GridX, GridY);
             // The object is moved to the centre of its corner cell, not the centre of its
@@ -306,10 +300,8 @@ namespace Reactor.AI.Pathing
                 return false;
             }
 
-            BaseObject Grid_Object = unit;
-
-            map[GridX, GridY].objectReference = Grid_Object;
-            DynamicObjects[DynamicObjectCount] = Grid_Object;
+            map[GridX, GridY].objectReference = unit;
+            DynamicObjects[DynamicObjectCount] = unit;
             DynamicObjectCount++;
 
             unit.Grid_Position = new Point(GridX, GridY);

@@ -69,14 +69,12 @@ namespace Reactor.AI.Pathing
         // This function purges the path of all data - used for re-pathing.
         public void Purge()
         {
-            PathNode currentNode;
             foreach (PathNode node in activeNodes)
             {
-                currentNode = node;
                 // Nodes go back to the shared pool, so callers must drop any references they still
                 // hold.
                 PathNodePool.AddNode(node);
-                pathData[currentNode.getNodeName(ref GridReference)] = null;
+                pathData[node.getNodeName(ref GridReference)] = null;
             }
             activeNodes.Clear();
         }

@@ -249,7 +249,7 @@ namespace Reactor.Framework.ClassicGame
 					Reactor.Rendering.Render.g_Render.DrawStringBorder(strText,
 												   ScoreFont,
 												   new Vector2(players[i].Position.X,
-															   60),
+															   yPos),
 												   Color.White,
 												   0,
 												   origin,

@@ -80,10 +80,7 @@ namespace Reactor.Framework.ClassicGame
 
         private void LoadDefaultControllerMapping()
         {
-            // Must match the enum's member count; any member beyond 13 gets no label entry and so
-            // is never drawn.
-            int num = 13; //number of enums in ReactorGamePadButton
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < (int)ReactorGamePadButton.Count; i++)
             {
                 SetButton((ReactorGamePadButton)i, "N/A");
             }
