@@ -218,8 +218,8 @@ namespace Reactor
 
                 // Frame index across all rows; e.g. 4 per row, row 2, frame 1 gives 9. At or past
                 // FrameCount, it either loops or stays on the last frame.
-                int totalSimuntiveFrame = (CurrentFrame + (CurrentRow * FramesPerRow));
-                if (totalSimuntiveFrame >= FrameCount)
+                int totalFrame = (CurrentFrame + (CurrentRow * FramesPerRow));
+                if (totalFrame >= FrameCount)
                 {
                     if (isLooping)
                     {

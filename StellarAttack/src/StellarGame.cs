@@ -1235,19 +1235,19 @@ namespace StellarAttack
             }
 
             // The title overlay shows only while no player is assigned.
-            bool bFoundPlayers = true;
+            bool bNoPlayers = true;
 
             for (int i = 0; i < 4; i++)
             {
                 if (players[i].PlayerAssigned)
                 {
-                    bFoundPlayers = false;
+                    bNoPlayers = false;
                 }
 
                 players[i].DrawAdditive();
             }
 
-            if (bFoundPlayers)
+            if (bNoPlayers)
             {                           
                 GameTitleOverlay.Draw();
             }

@@ -77,9 +77,9 @@ namespace Reactor.AI.Pathing
                     }
                 }
 
-                foreach (Point foxBase in baseLocations)
+                foreach (Point baseLocation in baseLocations)
                 {
-                    if (!path.Contains(PathNode.GetNodeName(foxBase.X, foxBase.Y, ref gridRef)))
+                    if (!path.Contains(PathNode.GetNodeName(baseLocation.X, baseLocation.Y, ref gridRef)))
                     {
                         return false;
                     }
@@ -155,7 +155,7 @@ namespace Reactor.AI.Pathing
             Point neighCheck = Point.Zero;
             PathNode currentPathNode, neighborPathNode;
             int neighIndex = 0, neighName = -1;
-            int bestCost, pathedCost;
+            int bestCost, neighCheckName;
             int lowestPathIndex;
 
             // Cost is read from the first path only, so a cell outside that path is treated as
@@ -166,24 +166,24 @@ namespace Reactor.AI.Pathing
                 return currentPoint;
 
             bestCost = currentPathNode.cost;
-            pathedCost = 0;
+            neighCheckName = 0;
             int index;
             for (index = 0; index < PathFinder.NEIGHBOR_CHECKS.Length; index++)
             {
                 neighCheck.X = currentPathNode.point.X + PathFinder.NEIGHBOR_CHECKS[index].X;
                 neighCheck.Y = currentPathNode.point.Y + PathFinder.NEIGHBOR_CHECKS[index].Y;
 
-                pathedCost = PathNode.GetNodeName(neighCheck.X, neighCheck.Y, ref gridRef);
-                if (pathedCost >= 0 && pathList[0].Contains(pathedCost) && validateMovement(currentPoint, neighCheck))
+                neighCheckName = PathNode.GetNodeName(neighCheck.X, neighCheck.Y, ref gridRef);
+                if (neighCheckName >= 0 && pathList[0].Contains(neighCheckName) && validateMovement(currentPoint, neighCheck))
                 {
                     lowestPathIndex = getLowestCostNodeIndex(ref neighCheck);
-                    pathList[lowestPathIndex].GetNode(pathedCost, out neighborPathNode);
+                    pathList[lowestPathIndex].GetNode(neighCheckName, out neighborPathNode);
                     int neighCost = neighborPathNode.cost;
                     if (neighCost < bestCost)
                     {
                         bestCost = neighCost;
                         neighIndex = lowestPathIndex;
-                        neighName = pathedCost;
+                        neighName = neighCheckName;
                     }
                 }
             }

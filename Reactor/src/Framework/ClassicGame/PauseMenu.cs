@@ -293,11 +293,11 @@ namespace Reactor.Framework.ClassicGame
         /// </summary>
         public void CheckInput(int _ControllerIndex)
         {
-            GamePadState GamePad1 = GamePad.GetState(((PlayerIndex)_ControllerIndex));
-            if (!GamePad1.IsConnected)
+            GamePadState gamePadState = GamePad.GetState(((PlayerIndex)_ControllerIndex));
+            if (!gamePadState.IsConnected)
                 return;
 
-            if (GamePad1.Buttons.A == ButtonState.Pressed)
+            if (gamePadState.Buttons.A == ButtonState.Pressed)
             {
                 timeSinceButton = 0f;
                 // Index 0 is always Play/Resume. In attract mode this controller becomes player 0
@@ -336,12 +336,12 @@ namespace Reactor.Framework.ClassicGame
                 int oldIndex = SelectedIndex;
                 // Stick deflection beyond 0.2 or a D-pad press moves one step per debounce window,
                 // so holding a direction repeats every 0.2 s.
-                if (GamePad1.ThumbSticks.Left.Y > 0.2f || GamePad1.DPad.Up == ButtonState.Pressed)
+                if (gamePadState.ThumbSticks.Left.Y > 0.2f || gamePadState.DPad.Up == ButtonState.Pressed)
                 {
                     SelectedIndex--;
                     timeSinceButton = 0f;
                 }
-                else if (GamePad1.ThumbSticks.Left.Y < -0.2f || GamePad1.DPad.Down == ButtonState.Pressed)
+                else if (gamePadState.ThumbSticks.Left.Y < -0.2f || gamePadState.DPad.Down == ButtonState.Pressed)
                 {
                     SelectedIndex++;
                     timeSinceButton = 0f;

@@ -89,7 +89,7 @@ namespace Reactor.Framework.ClassicGame
 
             for (int i = 0; i < 4; i++)
             {
-                GamePadState GamePad1 = GamePad.GetState(((PlayerIndex)i));
+                GamePadState gamePadState = GamePad.GetState(((PlayerIndex)i));
                 bool gamepadBusy = false;
                 bool PlayerAssignedToController = false;
                 // Only controllers that drive an assigned player can pause. A player alive for
@@ -111,10 +111,10 @@ namespace Reactor.Framework.ClassicGame
                 if (PlayerAssignedToController && !gamepadBusy)
                 {
                     bool PausePressed = false;
-                    if (GamePad1.Buttons.Start == ButtonState.Pressed)
+                    if (gamePadState.Buttons.Start == ButtonState.Pressed)
                         PausePressed = true;
                     // B only closes the menu; it never opens it.
-                    if (GamePad1.Buttons.B == ButtonState.Pressed && CurrentState == GameState.Pause)
+                    if (gamePadState.Buttons.B == ButtonState.Pressed && CurrentState == GameState.Pause)
                         PausePressed = true;
 
                     if (PausePressed)
